@@ -1,0 +1,111 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Medicine;
+using Newtonsoft.Json;
+using UnityEngine;
+
+
+namespace DraneVio.SaveSystem
+{
+    /// <summary>
+    /// Writes and reads save slots as indented JSON, optionally passed through Rijndael with the
+    /// shared static key; the same flag must be used to load a slot as to save it.
+    /// </summary>
+    public class SaveSystemUtils
+    {
+        // encrption key for rijndael algo
+        private static readonly string encryptedKey = "ENCRYPTION_KEY_PLACEHOLDER_32CH_";
+
+        public static void SaveSlot<T>(string path, T currentSlot, bool encrypt)
+        {
+            // Any existing file is deleted before serializing, so a failure in serialization or
+            // encryption leaves no save at this path.
+            if (File.Exists(path))
+            { File.Delete(path); }
+
+            JsonSerializerSettings setts = new JsonSerializerSettings();
+            setts.Formatting = Formatting.Indented;
+            // Reference cycles are skipped instead of throwing, so a self-referencing object saves
+            // with that link dropped.
+            setts.ReferenceLoopHandling = ReferenceLoopHandling.Ignore;
+            var jsonString = JsonConvert.SerializeObject(currentSlot, setts);
+
+            if (encrypt)
+            {
+                var myRijndael = new Rijndael();
+                var encryptedText = myRijndael.Encrypt(jsonString, encryptedKey);
+                Debug.Log("Saving with encryption" + path);
+                File.WriteAllBytes(path, encryptedText);
+            }
+            else
+            {
+                File.WriteAllText(path, jsonString);
+                Debug.Log("Saved game state at " + path);
+            }
+        }
+
+        public static T LoadSlot<T>(string path, bool encrypt)
+        {
+            if (File.Exists(path))
+            {
+                JsonSerializerSettings setts = new JsonSerializerSettings();
+                setts.Formatting = Formatting.Indented;
+                setts.ReferenceLoopHandling = ReferenceLoopHandling.Ignore;
+                if (encrypt)
+                {
+                    var decryptedText = File.ReadAllBytes(path);
+                    var myRijndael = new Rijndael();
+                    var text = myRijndael.Decrypt(decryptedText, encryptedKey);
+                    T loadedObject = JsonConvert.DeserializeObject<T>(text);
+
+                    // Only the encrypted path treats a null result as corrupt; the plain path
+                    // returns whatever deserialization yields.
+                    if (loadedObject == null)
+                    {
+                        Debug.LogError("Save is corrupt");
+                        return default(T);
+                    }
+
+                    return loadedObject;
+                }
+                else
+                {
+                    var dataString = File.ReadAllText(path);
+
+                    return JsonConvert.DeserializeObject<T>(dataString);
+                }
+            }
+            else
+            {
+                // A missing file gives default(T), which is null for reference types, so callers
+                // must check.
+                return default(T);
+            }
+        }
+
+        public static String StringListToString(List<String> strings)
+        {
+            String temp = "";
+
+            foreach (String item in strings)
+            {
+                // Every item gets a trailing '|', so ["a","b"] becomes "a|b|", and items
+                // containing '|' will not round-trip.
+                temp = temp + item + "|";
+            }
+
+            return temp;
+        }
+
+        public static List<String> StringToStringList(String soup)
+        {
+            // The trailing separator yields a final empty entry: "a|b|" splits to ["a","b",""].
+            String[] seperated = soup.Split('|');
+
+            return seperated.ToList();
+        }
+
+    }
+}
