@@ -1,3 +1,4 @@
+using DraneVio.Utils;
 using Medicine;
 using UnityEngine;
 using UnityEngine.SceneManagement;

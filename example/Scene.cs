@@ -1,0 +1,74 @@
+using System.Reflection;
+using DraneVio.SaveSystem;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+namespace DraneVio.Example
+{
+    /// <summary>
+    /// Builds in code what a scene file would hold, setting private [SerializeField] fields by reflection as Unity's
+    /// loader does, then activates the objects so that Awake runs as in Unity.
+    /// </summary>
+    public class Scene
+    {
+        public GameObject canvas;
+        public GameObject contentPanel;
+        public DiagnosticsScreen screen;
+        public SaveSystemCore core;
+
+        public static Scene Build(SaveInitializeData initializeData)
+        {
+            var scene = new Scene();
+            var screenObject = new GameObject("DiagnosticsScreen");
+            screenObject.SetActive(false);
+            scene.screen = screenObject.AddComponent<DiagnosticsScreen>();
+            scene.canvas = Child("Canvas", screenObject);
+            scene.contentPanel = Child("Content", scene.canvas);
+            Set(scene.screen, "canvas", scene.canvas);
+            Set(scene.screen, "contentPanel", scene.contentPanel);
+            foreach (var template in new[] { "entryPrefab", "entryPrefabNumber", "entryPrefabLabel", "HeaderPrefab" })
+                Set(scene.screen, template, Row(template, scene.canvas));
+            Set(scene.screen, "buttonPressCurve", new AnimationCurve(new Keyframe(0, 1), new Keyframe(1, 10)));
+
+            var extension = new GameObject("PersistenceInitializationExtension");
+            extension.SetActive(false);
+            extension.AddComponent<PersistenceInitializationExtension>();
+
+            var coreObject = new GameObject("SaveSystemCore");
+            coreObject.SetActive(false);
+            scene.core = coreObject.AddComponent<SaveSystemCore>();
+            scene.core.initializeData = initializeData;
+            scene.core.diagnosticsScreen = scene.screen;
+            scene.core.performAfterSlotLoad = new UnityEvent();
+
+            screenObject.SetActive(true);
+            extension.SetActive(true);
+            coreObject.SetActive(true);
+            return scene;
+        }
+
+        /// <summary>A row template: a DiagnosticsEntry whose field, label, expand button and indentation are its own children.</summary>
+        private static GameObject Row(string name, GameObject parent)
+        {
+            var row = Child(name, parent);
+            var entry = row.AddComponent<DiagnosticsEntry>();
+            Set(entry, "inputField", Child("InputField", row).AddComponent<InputField>());
+            Set(entry, "text", Child("Text", row).AddComponent<Text>());
+            Set(entry, "expandadButton", Child("ExpandButton", row));
+            Set(entry, "indentation", Child("Indentation", row));
+            return row;
+        }
+
+        private static GameObject Child(string name, GameObject parent)
+        {
+            var child = new GameObject(name);
+            child.AddComponent<RectTransform>();
+            child.transform.parent = parent.transform;
+            return child;
+        }
+
+        private static void Set(object target, string field, object value) =>
+            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+    }
+}
