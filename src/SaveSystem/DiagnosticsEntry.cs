@@ -314,9 +314,7 @@ namespace DraneVio.SaveSystem
                     sivalue.value[inheritFromIndex].value = (int)diagScreen.GetPressedMultiplier() + (int)snapshotValue;
                     break;
                 case PersIntFloatList ifvalue:
-                    // The multiplier and snapshot are cast to int here, so a float list element
-                    // loses its fraction while nudged.
-                    ifvalue.value[inheritFromIndex].f = (int)diagScreen.GetPressedMultiplier() + (int)snapshotValue;
+                    ifvalue.value[inheritFromIndex].f = diagScreen.GetPressedMultiplier() + snapshotValue;
                     break;
                 default:
                     break;
@@ -344,7 +342,7 @@ namespace DraneVio.SaveSystem
                     sivalue.value[inheritFromIndex].value = -(int)diagScreen.GetPressedMultiplier() + (int)snapshotValue;
                     break;
                 case PersIntFloatList ifvalue:
-                    ifvalue.value[inheritFromIndex].f = -(int)diagScreen.GetPressedMultiplier() + (int)snapshotValue;
+                    ifvalue.value[inheritFromIndex].f = -diagScreen.GetPressedMultiplier() + snapshotValue;
                     break;
                 default:
                     break;

@@ -149,6 +149,7 @@ namespace DraneVio.SaveSystem
                                 // rows; each child is bound to its index right away.
                                 go.GetComponent<RectTransform>().position = Vector3.zero;
                                 go.GetComponent<DiagnosticsEntry>().RefreshAndSetInheritanceIndex(p, subindex);
+                                go.GetComponent<DiagnosticsEntry>().diagScreen = this;
                                 subindex++;
 
                             }
@@ -172,6 +173,7 @@ namespace DraneVio.SaveSystem
                                 go.SetActive(true);
                                 go.GetComponent<RectTransform>().position = Vector3.zero;
                                 go.GetComponent<DiagnosticsEntry>().RefreshAndSetInheritanceIndex(p, subindex);
+                                go.GetComponent<DiagnosticsEntry>().diagScreen = this;
                                 subindex++;
 
                             }
@@ -191,6 +193,7 @@ namespace DraneVio.SaveSystem
                                 go.SetActive(true);
                                 go.GetComponent<RectTransform>().position = Vector3.zero;
                                 go.GetComponent<DiagnosticsEntry>().RefreshAndSetInheritanceIndex(p, subindex);
+                                go.GetComponent<DiagnosticsEntry>().diagScreen = this;
                                 subindex++;
 
                             }
@@ -210,6 +213,7 @@ namespace DraneVio.SaveSystem
                                 go.SetActive(true);
                                 go.GetComponent<RectTransform>().position = Vector3.zero;
                                 go.GetComponent<DiagnosticsEntry>().RefreshAndSetInheritanceIndex(p, subindex);
+                                go.GetComponent<DiagnosticsEntry>().diagScreen = this;
                                 subindex++;
 
                             }
@@ -229,6 +233,7 @@ namespace DraneVio.SaveSystem
                                 go.SetActive(true);
                                 go.GetComponent<RectTransform>().position = Vector3.zero;
                                 go.GetComponent<DiagnosticsEntry>().RefreshAndSetInheritanceIndex(p, subindex);
+                                go.GetComponent<DiagnosticsEntry>().diagScreen = this;
                                 subindex++;
                             }
                             break;
@@ -259,8 +264,6 @@ namespace DraneVio.SaveSystem
                 if (dData)
                 {
                     dData.Refresh(p);
-                    // List child rows never receive diagScreen here, so their plus and minus
-                    // buttons would dereference null.
                     dData.diagScreen = this;
                 }
             }

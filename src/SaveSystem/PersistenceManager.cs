@@ -267,9 +267,9 @@ namespace DraneVio.SaveSystem
                 var entity = JsonConvert.SerializeObject(saveSystemCore.currentSlot.customPersList[persIndex].values[customValueIndex].value);
 
                 object generic = Activator.CreateInstance(typeof(PersList<T>));
-                // If the JSON text is empty or contains "null" anywhere, population is skipped.
+                // If the JSON text is empty or a stored null, population is skipped.
                 // The caller then gets an empty list that carries only Name and Parent.
-                if (string.IsNullOrEmpty(entity) || entity.Contains("null"))
+                if (string.IsNullOrEmpty(entity) || entity == "null")
                 {
                     entity = "";
                     (generic as PersList<T>).Name = JsonConvert.SerializeObject(saveSystemCore.currentSlot.customPersList[persIndex].values[customValueIndex].key).Trim('"');
@@ -311,8 +311,8 @@ namespace DraneVio.SaveSystem
 				JsonConvert.PopulateObject(entity, generic);
 				Debug.Log(JsonConvert.SerializeObject(saveSystemCore.currentSlot.customPersList[persIndex].values[customValueIndex].key).Trim('"'));
 				Debug.Log(JsonConvert.SerializeObject(saveSystemCore.currentSlot.customPersList[persIndex].key).Trim('"'));
-				(generic as PersList<string>).Name = JsonConvert.SerializeObject(saveSystemCore.currentSlot.customPersList[persIndex].values[customValueIndex].key).Trim('"');
-				(generic as PersList<string>).Parent = JsonConvert.SerializeObject(saveSystemCore.currentSlot.customPersList[persIndex].key).Trim('"');
+				((dynamic)generic).Name = JsonConvert.SerializeObject(saveSystemCore.currentSlot.customPersList[persIndex].values[customValueIndex].key).Trim('"');
+				((dynamic)generic).Parent = JsonConvert.SerializeObject(saveSystemCore.currentSlot.customPersList[persIndex].key).Trim('"');
 				return generic;
 			}
 			else

@@ -388,9 +388,6 @@ namespace DraneVio.SaveSystem
 				Debug.LogError("No such int entry in save: " + name);
 		}
 
-		/// <summary>
-		/// The error text says "int" even though this method looks up the float list.
-		/// </summary>
 		public void AddToFloat(string name, float value)
 		{
 			PersFloat target = currentSlot.floatList.FirstOrDefault(p => string.CompareOrdinal(p.key, name) == 0);
@@ -399,7 +396,7 @@ namespace DraneVio.SaveSystem
 				target.value += value;
 			}
 			else
-				Debug.LogError("No such int entry in save: " + name);
+				Debug.LogError("No such float entry in save: " + name);
 		}
 
 		public void SetInt(string name, int value)
