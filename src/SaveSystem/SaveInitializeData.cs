@@ -58,6 +58,11 @@ namespace DraneVio.SaveSystem
 						dataContainer.intListList.Add(persIntList);
 						Debug.Log(key + " int list succesfully added ");
 						break;
+					case PersFloatList persFloatList:
+						if (dataContainer.floatListList.FindIndex(p => p.key == key) != -1) break;
+						dataContainer.floatListList.Add(persFloatList);
+						Debug.Log(key + " float list succesfully added ");
+						break;
 					case PersStringList persStringList:
 						if (dataContainer.stringListList.FindIndex(p => p.key == key) != -1) break;
 						dataContainer.stringListList.Add(persStringList);
@@ -153,6 +158,10 @@ namespace DraneVio.SaveSystem
 						if (dataContainer.intListList.FindIndex(p => p.key == key) != -1) break;
 						everythingIsStored = false;
 						break;
+					case PersFloatList _:
+						if (dataContainer.floatListList.FindIndex(p => p.key == key) != -1) break;
+						everythingIsStored = false;
+						break;
 					case PersStringList _:
 						if (dataContainer.stringListList.FindIndex(p => p.key == key) != -1) break;
 						everythingIsStored = false;
@@ -218,6 +227,7 @@ namespace DraneVio.SaveSystem
 			dataContainer.longList.Clear();
 			dataContainer.stringList.Clear();
 			dataContainer.intListList.Clear();
+			dataContainer.floatListList.Clear();
 			dataContainer.stringListList.Clear();
 			dataContainer.boolListList.Clear();
 			dataContainer.intStringListList.Clear();
