@@ -41,7 +41,6 @@ namespace DraneVio.Tests
                     {
                         new CustomValue("Gold") { value = 1, type = typeof(int) },
                         new CustomValue("Items") { type = typeof(PersList<Item>) },
-                        new CustomValue("Tags") { type = typeof(PersList<string>) },
                     }),
                 },
             };
@@ -79,8 +78,6 @@ namespace DraneVio.Tests
         public int Gold { get => (int)PersistenceManager.GetValue(this); set => PersistenceManager.SetValue(this, value); }
 
         public PersList<Item> Items { get => (PersList<Item>)PersistenceManager.GetValue<Item>(this); set => PersistenceManager.SetValue(this, value); }
-
-        public PersList<string> Tags { get => (PersList<string>)PersistenceManager.GetValue(this); set => PersistenceManager.SetValue(this, value); }
     }
 
     public class Item : StructPers, IComparable<Item>

@@ -43,5 +43,61 @@ namespace DraneVio.Tests
             Assert.Equal(10, core.GetInt("Coins"));
             Assert.Contains("Save is corrupt", errors.ToString());
         }
+
+        [Fact]
+        public void Quit_SavesOnlyOnceAllowed_ToTheFileOfThePlayerPrefsSlot()
+        {
+            Start();
+            EngineHost.Quit();
+            Assert.False(Directory.Exists(Path.Combine(folder, "Saves")) && Directory.GetFiles(Path.Combine(folder, "Saves")).Length > 0);
+
+            Application.persistentDataPath = folder;
+            Start();
+            PlayerPrefs.SetInt(SaveSystemCore.SAVE_SLOT_KEY, 2);
+            SaveSystemCore.SaveAllowed = true;
+            EngineHost.Quit();
+            Assert.Equal(new[] { SavePath(3) }, Directory.GetFiles(Path.Combine(folder, "Saves")));
+        }
+
+        [Fact]
+        public void Load_PutsFileValuesOverDefaults_AndClearSlotBringsTheDefaultsBack()
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(SavePath(1)));
+            File.WriteAllText(SavePath(1), "{\"intList\":[{\"key\":\"Coins\",\"value\":5},{\"key\":\"Gems\",\"value\":2}],\"intListList\":[{\"key\":\"Scores\",\"value\":[1]}]}");
+            var core = Build().core;
+            core.rijndaelEnabled = false;
+            EngineHost.RunFrame();
+
+            Assert.Equal(5, core.GetInt("Coins"));
+            Assert.Equal(2, core.GetInt("Gems"));
+            Assert.Equal("Ann", core.GetString("Name"));
+            core.currentSlot.intListList[0].value.Add(9);
+            core.currentSlot.intFloatListList[0].value[0].f = 7;
+            Assert.Equal(new[] { 3, 5 }, Defaults.intListList[0].value);
+            Assert.Equal(2.5f, Defaults.intFloatListList[0].value[0].f);
+
+            core.ClearSlot();
+
+            Assert.False(File.Exists(SavePath(1)));
+            Assert.Equal(10, core.GetInt("Coins"));
+            Assert.Equal(new[] { 3, 5 }, core.currentSlot.intListList[0].value);
+            Assert.Equal(2.5f, core.currentSlot.intFloatListList[0].value[0].f);
+        }
+
+        [Fact]
+        public void Wipes_RebuildTheSlotFromTheDefaults_TheSoftOneAtTheEndOfTheFrame()
+        {
+            var core = Start().core;
+            core.SetInt("Coins", 99);
+
+            core.WipeCurrentSlotAndSoftInitialize();
+            Assert.Equal(99, core.GetInt("Coins"));
+            EngineHost.RunFrame();
+            Assert.Equal(10, core.GetInt("Coins"));
+
+            core.SetInt("Coins", 99);
+            core.InstantlyWipeSave();
+            Assert.Equal(10, core.GetInt("Coins"));
+        }
     }
 }

@@ -1,0 +1,97 @@
+using System.Collections.Generic;
+using DraneVio.Example;
+using DraneVio.SaveSystem;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace DraneVio.Tests
+{
+    public class PanelTests : EngineTest
+    {
+        private static void ShiftF12(KeyCode shift = KeyCode.LeftShift)
+        {
+            EngineHost.PressKey(shift);
+            EngineHost.PressKey(KeyCode.F12);
+            EngineHost.RunFrame();
+            EngineHost.ReleaseKey(KeyCode.F12);
+            EngineHost.ReleaseKey(shift);
+        }
+
+        /// <summary>The visible rows, in panel order.</summary>
+        private static List<DiagnosticsEntry> Rows(Scene scene)
+        {
+            var rows = new List<DiagnosticsEntry>();
+            for (int i = 0; i < scene.contentPanel.transform.childCount; i++)
+            {
+                var row = scene.contentPanel.transform.GetChild(i).gameObject;
+                if (row.activeInHierarchy)
+                    rows.Add(row.GetComponent<DiagnosticsEntry>());
+            }
+            return rows;
+        }
+
+        private static string Label(DiagnosticsEntry row) => row.transform.GetChild(1).GetComponent<Text>().text;
+
+        private static InputField Field(DiagnosticsEntry row) => row.transform.GetChild(0).GetComponent<InputField>();
+
+        private static DiagnosticsEntry Row(Scene scene, string label) => Rows(scene).Find(r => Label(r) == label);
+
+        [Fact]
+        public void Panel_ShiftF12Toggles_RowsShowAndCommitValues()
+        {
+            var scene = Start();
+            Assert.Empty(Rows(scene));
+
+            EngineHost.PressKey(KeyCode.F12);
+            EngineHost.RunFrame();
+            EngineHost.ReleaseKey(KeyCode.F12);
+            Assert.False(scene.canvas.activeSelf);
+            ShiftF12(KeyCode.RightShift);
+            Assert.True(scene.canvas.activeSelf);
+
+            var labels = Rows(scene).ConvertAll(Label);
+            Assert.Equal(new[] { "Scores", "0", "1" }, labels.GetRange(labels.IndexOf("Scores"), 3));
+            Assert.Equal("0.6", Field(Row(scene, "Quality")).text);
+            var element = Rows(scene)[labels.IndexOf("Scores") + 2];
+            Assert.Equal("5", Field(element).text);
+
+            Field(element).text = "8";
+            element.Refresh();
+            Field(Row(scene, "Name")).text = "Bo";
+            Row(scene, "Name").Refresh();
+            Row(scene, "Music").PressSnapshot();
+            EngineHost.RunFrame();
+
+            Assert.Equal(8, scene.core.currentSlot.intListList[0].value[1]);
+            Assert.Equal("Bo", scene.core.GetString("Name"));
+            Assert.False(scene.core.GetBool("Music"));
+            Assert.Equal("False", Field(Row(scene, "Music")).text);
+
+            ShiftF12();
+            Assert.False(scene.canvas.activeSelf);
+        }
+
+        [Fact]
+        public void PlusAndMinus_NudgeByTheCurve_OnElementRowsToo_AndUnpressRestartsIt()
+        {
+            var scene = Start();
+            ShiftF12();
+            var coins = Row(scene, "Coins");
+            var labels = Rows(scene).ConvertAll(Label);
+            var speed = Rows(scene)[labels.IndexOf("Speeds") + 1];
+
+            coins.PressSnapshot();
+            coins.BUTTON_plus(true);
+            EngineHost.RunFrame(0.5f);
+            coins.Unpress();
+            Assert.Equal(15, scene.core.GetInt("Coins"));
+
+            speed.PressSnapshot();
+            speed.BUTTON_minus(true);
+            EngineHost.RunFrame(0.25f);
+            speed.Unpress();
+            Assert.Equal(2.5f - 3.25f, scene.core.currentSlot.intFloatListList[0].value[0].f, 3);
+        }
+    }
+}
