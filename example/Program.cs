@@ -1,10 +1,8 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using DraneVio.SaveSystem;
 using Newtonsoft.Json;
 using UnityEngine;
-using UnityEngine.UI;
 
 namespace DraneVio.Example
 {
@@ -16,6 +14,11 @@ namespace DraneVio.Example
     {
         public static void Main(string[] args)
         {
+            if (args.Length != 1)
+            {
+                Console.Error.WriteLine("usage: dotnet run --project example -- DATA_FOLDER");
+                return;
+            }
             Application.persistentDataPath = args[0];
             var initializeData = ScriptableObject.CreateInstance<SaveInitializeData>();
             initializeData.dataContainer = JsonConvert.DeserializeObject<DataContainerGameplay>(
@@ -28,9 +31,9 @@ namespace DraneVio.Example
             while ((line = Console.ReadLine()) != null && line != "quit")
             {
                 var words = line.Split(' ', 3);
-                var rows = Rows(scene);
-                int.TryParse(words.Length > 1 ? words[1] : "", out int n);
-                var entry = n >= 0 && n < rows.Count ? rows[n].GetComponent<DiagnosticsEntry>() : null;
+                var rows = scene.Rows();
+                var entry = words.Length > 1 && int.TryParse(words[1], out int n) && n >= 0 && n < rows.Count ? rows[n] : null;
+                int.TryParse(words.Length == 3 ? words[2] : "", out int frames);
                 if (words[0] == "f12")
                 {
                     EngineHost.PressKey(KeyCode.LeftShift);
@@ -39,63 +42,38 @@ namespace DraneVio.Example
                     EngineHost.ReleaseKey(KeyCode.F12);
                     EngineHost.ReleaseKey(KeyCode.LeftShift);
                 }
+                else if (words[0] != "type" && words[0] != "press" && words[0] != "plus" && words[0] != "minus")
+                {
+                    Console.WriteLine("Unknown command: " + line);
+                }
                 else if (entry == null)
                 {
                     Console.WriteLine("No row " + (words.Length > 1 ? words[1] : "") + " on the panel");
                 }
-                else if (words[0] == "type" && words.Length == 3)
+                else if (words[0] == "type")
                 {
-                    rows[n].transform.GetChild(0).GetComponent<InputField>().text = words[2];
+                    Scene.Field(entry).text = words.Length == 3 ? words[2] : "";
                     entry.Refresh();
-                }
-                else if (words[0] == "press")
-                {
-                    entry.PressSnapshot();
-                    entry.Unpress();
-                }
-                else if ((words[0] == "plus" || words[0] == "minus") && words.Length == 3 && int.TryParse(words[2], out int frames))
-                {
-                    entry.PressSnapshot();
-                    if (words[0] == "plus")
-                        entry.BUTTON_plus(true);
-                    else
-                        entry.BUTTON_minus(true);
-                    for (int i = 0; i < frames; i++)
-                        EngineHost.RunFrame();
-                    entry.Unpress();
                 }
                 else
                 {
-                    Console.WriteLine("Unknown command: " + line);
+                    // press releases at once; plus and minus hold for the given number of frames.
+                    entry.PressSnapshot();
+                    if (words[0] == "plus")
+                        entry.BUTTON_plus(true);
+                    if (words[0] == "minus")
+                        entry.BUTTON_minus(true);
+                    for (int i = 0; i < frames && words[0] != "press"; i++)
+                        EngineHost.RunFrame();
+                    entry.Unpress();
                 }
                 if (words[0] != "f12")
                     EngineHost.RunFrame();
-                Print(scene);
+                var shown = scene.Rows();
+                for (int i = 0; i < shown.Count; i++)
+                    Console.WriteLine("[" + i + "] " + (Scene.Indented(shown[i]) ? "    " : "") + Scene.Label(shown[i]).text + " = " + Scene.Field(shown[i]).text);
             }
             EngineHost.Quit();
-        }
-
-        /// <summary>The panel's visible rows, in panel order.</summary>
-        private static List<GameObject> Rows(Scene scene)
-        {
-            var rows = new List<GameObject>();
-            var content = scene.contentPanel.transform;
-            for (int i = 0; i < content.childCount; i++)
-                if (content.GetChild(i).gameObject.activeInHierarchy)
-                    rows.Add(content.GetChild(i).gameObject);
-            return rows;
-        }
-
-        /// <summary>The stand-in draws nothing: while the panel is open, this print is the screen.</summary>
-        private static void Print(Scene scene)
-        {
-            var rows = Rows(scene);
-            for (int i = 0; i < rows.Count; i++)
-            {
-                var row = rows[i].transform;
-                string indent = row.GetChild(3).gameObject.activeSelf ? "    " : "";
-                Console.WriteLine("[" + i + "] " + indent + row.GetChild(1).GetComponent<Text>().text + " = " + row.GetChild(0).GetComponent<InputField>().text);
-            }
         }
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Reflection;
 using DraneVio.SaveSystem;
 using UnityEngine;
@@ -47,6 +48,22 @@ namespace DraneVio.Example
             coreObject.SetActive(true);
             return scene;
         }
+
+        /// <summary>The panel's visible rows, in panel order.</summary>
+        public List<DiagnosticsEntry> Rows()
+        {
+            var rows = new List<DiagnosticsEntry>();
+            for (int i = 0; i < contentPanel.transform.childCount; i++)
+                if (contentPanel.transform.GetChild(i).gameObject.activeInHierarchy)
+                    rows.Add(contentPanel.transform.GetChild(i).GetComponent<DiagnosticsEntry>());
+            return rows;
+        }
+
+        public static InputField Field(DiagnosticsEntry row) => row.transform.GetChild(0).GetComponent<InputField>();
+
+        public static Text Label(DiagnosticsEntry row) => row.transform.GetChild(1).GetComponent<Text>();
+
+        public static bool Indented(DiagnosticsEntry row) => row.transform.GetChild(3).gameObject.activeSelf;
 
         /// <summary>A row template: a DiagnosticsEntry whose field, label, expand button and indentation are its own children.</summary>
         private static GameObject Row(string name, GameObject parent)

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using DraneVio.Example;
 using DraneVio.SaveSystem;
 using UnityEngine;
@@ -18,30 +17,17 @@ namespace DraneVio.Tests
             EngineHost.ReleaseKey(shift);
         }
 
-        /// <summary>The visible rows, in panel order.</summary>
-        private static List<DiagnosticsEntry> Rows(Scene scene)
-        {
-            var rows = new List<DiagnosticsEntry>();
-            for (int i = 0; i < scene.contentPanel.transform.childCount; i++)
-            {
-                var row = scene.contentPanel.transform.GetChild(i).gameObject;
-                if (row.activeInHierarchy)
-                    rows.Add(row.GetComponent<DiagnosticsEntry>());
-            }
-            return rows;
-        }
+        private static string Label(DiagnosticsEntry row) => Scene.Label(row).text;
 
-        private static string Label(DiagnosticsEntry row) => row.transform.GetChild(1).GetComponent<Text>().text;
+        private static InputField Field(DiagnosticsEntry row) => Scene.Field(row);
 
-        private static InputField Field(DiagnosticsEntry row) => row.transform.GetChild(0).GetComponent<InputField>();
-
-        private static DiagnosticsEntry Row(Scene scene, string label) => Rows(scene).Find(r => Label(r) == label);
+        private static DiagnosticsEntry Row(Scene scene, string label) => scene.Rows().Find(r => Label(r) == label);
 
         [Fact]
         public void Panel_ShiftF12Toggles_RowsShowAndCommitValues()
         {
             var scene = Start();
-            Assert.Empty(Rows(scene));
+            Assert.Empty(scene.Rows());
 
             EngineHost.PressKey(KeyCode.F12);
             EngineHost.RunFrame();
@@ -50,10 +36,10 @@ namespace DraneVio.Tests
             ShiftF12(KeyCode.RightShift);
             Assert.True(scene.canvas.activeSelf);
 
-            var labels = Rows(scene).ConvertAll(Label);
+            var labels = scene.Rows().ConvertAll(Label);
             Assert.Equal(new[] { "Scores", "0", "1" }, labels.GetRange(labels.IndexOf("Scores"), 3));
             Assert.Equal("0.6", Field(Row(scene, "Quality")).text);
-            var element = Rows(scene)[labels.IndexOf("Scores") + 2];
+            var element = scene.Rows()[labels.IndexOf("Scores") + 2];
             Assert.Equal("5", Field(element).text);
 
             Field(element).text = "8";
@@ -78,8 +64,8 @@ namespace DraneVio.Tests
             var scene = Start();
             ShiftF12();
             var coins = Row(scene, "Coins");
-            var labels = Rows(scene).ConvertAll(Label);
-            var speed = Rows(scene)[labels.IndexOf("Speeds") + 1];
+            var labels = scene.Rows().ConvertAll(Label);
+            var speed = scene.Rows()[labels.IndexOf("Speeds") + 1];
 
             coins.PressSnapshot();
             coins.BUTTON_plus(true);
