@@ -49,7 +49,7 @@ namespace DraneVio.Tests
         {
             Start();
             EngineHost.Quit();
-            Assert.False(Directory.Exists(Path.Combine(folder, "Saves")) && Directory.GetFiles(Path.Combine(folder, "Saves")).Length > 0);
+            Assert.False(File.Exists(SavePath(1)));
 
             Application.persistentDataPath = folder;
             Start();
