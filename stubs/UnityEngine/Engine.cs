@@ -78,13 +78,14 @@ namespace UnityEngine
         {
             foreach (var behaviour in gameObject.components.OfType<MonoBehaviour>().ToList())
             {
-                bool active = gameObject.activeInHierarchy;
-                if (active && !behaviour.awoken)
+                if (gameObject.activeInHierarchy && !behaviour.awoken)
                 {
                     behaviour.awoken = true;
                     Call(behaviour, "Awake");
                 }
-                if (active && !behaviour.enabledNow && gameObject.activeInHierarchy)
+                // Read again: Awake may have deactivated the object.
+                bool active = gameObject.activeInHierarchy;
+                if (active && !behaviour.enabledNow)
                 {
                     behaviour.enabledNow = true;
                     Call(behaviour, "OnEnable");
