@@ -19,7 +19,6 @@ namespace DraneVio.Tests
             SaveSystemCore.SaveAllowed = true;
             core.SaveSlot();
             EngineHost.Quit();
-            Application.persistentDataPath = folder;
             return Start().core;
         }
 

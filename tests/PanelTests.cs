@@ -1,7 +1,6 @@
 using DraneVio.Example;
 using DraneVio.SaveSystem;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 namespace DraneVio.Tests
@@ -18,8 +17,6 @@ namespace DraneVio.Tests
         }
 
         private static string Label(DiagnosticsEntry row) => Scene.Label(row).text;
-
-        private static InputField Field(DiagnosticsEntry row) => Scene.Field(row);
 
         private static DiagnosticsEntry Row(Scene scene, string label) => scene.Rows().Find(r => Label(r) == label);
 
@@ -38,13 +35,13 @@ namespace DraneVio.Tests
 
             var labels = scene.Rows().ConvertAll(Label);
             Assert.Equal(new[] { "Scores", "0", "1" }, labels.GetRange(labels.IndexOf("Scores"), 3));
-            Assert.Equal("0.6", Field(Row(scene, "Quality")).text);
+            Assert.Equal("0.6", Scene.Field(Row(scene, "Quality")).text);
             var element = scene.Rows()[labels.IndexOf("Scores") + 2];
-            Assert.Equal("5", Field(element).text);
+            Assert.Equal("5", Scene.Field(element).text);
 
-            Field(element).text = "8";
+            Scene.Field(element).text = "8";
             element.Refresh();
-            Field(Row(scene, "Name")).text = "Bo";
+            Scene.Field(Row(scene, "Name")).text = "Bo";
             Row(scene, "Name").Refresh();
             Row(scene, "Music").PressSnapshot();
             EngineHost.RunFrame();
@@ -52,7 +49,7 @@ namespace DraneVio.Tests
             Assert.Equal(8, scene.core.currentSlot.intListList[0].value[1]);
             Assert.Equal("Bo", scene.core.GetString("Name"));
             Assert.False(scene.core.GetBool("Music"));
-            Assert.Equal("False", Field(Row(scene, "Music")).text);
+            Assert.Equal("False", Scene.Field(Row(scene, "Music")).text);
 
             ShiftF12();
             Assert.False(scene.canvas.activeSelf);

@@ -22,7 +22,6 @@ namespace DraneVio.Tests
             string text = File.ReadAllText(SavePath(1));
             Assert.Equal(!encrypted, text.Contains("\"Coins\""));
             EngineHost.Quit();
-            Application.persistentDataPath = folder;
             var fresh = Build().core;
             fresh.rijndaelEnabled = encrypted;
             EngineHost.RunFrame();
@@ -51,7 +50,6 @@ namespace DraneVio.Tests
             EngineHost.Quit();
             Assert.False(File.Exists(SavePath(1)));
 
-            Application.persistentDataPath = folder;
             Start();
             PlayerPrefs.SetInt(SaveSystemCore.SAVE_SLOT_KEY, 2);
             SaveSystemCore.SaveAllowed = true;
