@@ -27,16 +27,21 @@ namespace DraneVio.Tests
         }
 
         [Fact]
-        public void RegPers_PassesTheCacheThroughTheSameStep()
+        public void RegPers_PutsTheSlotEntriesIntoTheCacheAndTheBehavioursFields()
         {
             var core = Start().core;
-            var coins = new PersInt("Coins", 0);
-            PersistenceManager.AddPersistenceToCache(coins);
+            var player = new GameObject("Player").AddComponent<Player>();
+            var missing = new PersInt("x", 0);
+            PersistenceManager.AddPersistenceToCache(player.coins);
             PersistenceManager.AddPersistenceToCache(new BotInstanceData("Coins"));
+            PersistenceManager.AddPersistenceToCache(player.inventory);
+            PersistenceManager.AddPersistenceToCache(missing);
 
-            PersistenceManager.RegPers(core);
+            PersistenceManager.RegPers(player);
 
-            Assert.Same(coins, Assert.Single(PersistenceManager.PersistenceCache));
+            Assert.Same(core.currentSlot.intList[0], player.coins);
+            Assert.IsType<Inventory>(player.inventory);
+            Assert.Equal(new Pers[] { player.coins, core.currentSlot.customPersList[0], missing }, PersistenceManager.PersistenceCache);
             Assert.Empty(errors.ToString());
         }
     }

@@ -69,7 +69,9 @@ namespace DraneVio.Tests
 
             string joined = SaveSystemUtils.StringListToString(new List<string> { "a", "b" });
             Assert.Equal("a|b|", joined);
-            Assert.Equal(new[] { "a", "b", "" }, SaveSystemUtils.StringToStringList(joined));
+            Assert.Equal(new[] { "a", "b" }, SaveSystemUtils.StringToStringList(joined));
+            Assert.Equal(new[] { "" }, SaveSystemUtils.StringToStringList(SaveSystemUtils.StringListToString(new List<string> { "" })));
+            Assert.Empty(SaveSystemUtils.StringToStringList(SaveSystemUtils.StringListToString(new List<string>())));
         }
     }
 }

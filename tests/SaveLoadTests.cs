@@ -32,6 +32,26 @@ namespace DraneVio.Tests
         }
 
         [Fact]
+        public void SaveSlot_ThatFailsToSerialize_KeepsTheSaveBefore()
+        {
+            var core = Start().core;
+            SaveSystemCore.SaveAllowed = true;
+            core.SaveSlot();
+            byte[] saved = File.ReadAllBytes(SavePath(1));
+
+            PersistenceManager.SetValue(new Inventory(), new Unwritable(), "Gold");
+
+            Assert.ThrowsAny<System.Exception>(core.SaveSlot);
+            SaveSystemCore.SaveAllowed = false;
+            Assert.Equal(saved, File.ReadAllBytes(SavePath(1)));
+        }
+
+        private class Unwritable
+        {
+            public int Value => throw new System.InvalidOperationException();
+        }
+
+        [Fact]
         public void LoadCurrentSlot_OnAFileThatDoesNotDecrypt_KeepsTheDefaults()
         {
             Directory.CreateDirectory(Path.GetDirectoryName(SavePath(1)));
@@ -85,6 +105,7 @@ namespace DraneVio.Tests
         [Fact]
         public void Wipes_RebuildTheSlotFromTheDefaults_TheSoftOneAtTheEndOfTheFrame()
         {
+            var player = new GameObject("Player").AddComponent<Player>();
             var core = Start().core;
             core.SetInt("Coins", 99);
 
@@ -96,6 +117,8 @@ namespace DraneVio.Tests
             core.SetInt("Coins", 99);
             core.InstantlyWipeSave();
             Assert.Equal(10, core.GetInt("Coins"));
+            player.coins.value = 3;
+            Assert.Equal(3, core.GetInt("Coins"));
         }
     }
 }

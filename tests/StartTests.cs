@@ -47,5 +47,13 @@ namespace DraneVio.Tests
             Assert.Null(player.music);
             Assert.Same(core.currentSlot.customPersList[0].values, player.inventory.values);
         }
+
+        [Fact]
+        public void Start_WithNoCustomRecordInTheDefaults_LoadsTheSlot()
+        {
+            Defaults.customPersList.Clear();
+
+            Assert.Equal(10, Start().core.GetInt("Coins"));
+        }
     }
 }

@@ -36,6 +36,8 @@ namespace DraneVio.SaveSystem
         /// current value, so holding a button never compounds.
         /// </summary>
         public float snapshotValue = default;
+        // Long rows keep their snapshot as a long, since a float rounds large values.
+        public long longSnapshotValue = default;
 
         public bool plusPressed = default;
 
@@ -202,9 +204,9 @@ namespace DraneVio.SaveSystem
                     {
                         {
                             int iTarget = ilvalue.value[inheritFromIndex];
-                             // Same here: the earlier read is discarded, because TryParse assigns
-                             // iTarget even on failure, so bad text stores 0.
-                             int.TryParse(inputField.text, out  iTarget);
+                             // Unlike the scalar rows above, text that does not parse keeps the
+                             // element's value.
+                             if (int.TryParse(inputField.text, out int parsed)) iTarget = parsed;
                             ilvalue.value[inheritFromIndex] = iTarget;
                         }
                     }
@@ -213,7 +215,7 @@ namespace DraneVio.SaveSystem
                 case PersBoolList blvalue:
                     {
                         bool bTarget = blvalue.value[inheritFromIndex];
-                        bool.TryParse(inputField.text, out bTarget);
+                        if (bool.TryParse(inputField.text, out bool parsed)) bTarget = parsed;
                         blvalue.value[inheritFromIndex] = bTarget;
                     }
                     break;
@@ -270,7 +272,7 @@ namespace DraneVio.SaveSystem
                     snapshotValue = fvalue.value;
                     break;
                 case PersLong lvalue:
-                    snapshotValue = lvalue.value;
+                    longSnapshotValue = lvalue.value;
                     break;
                 case PersIntList ilvalue:
                     snapshotValue = ilvalue.value[inheritFromIndex];
@@ -305,7 +307,7 @@ namespace DraneVio.SaveSystem
                     fvalue.value = diagScreen.GetPressedMultiplier() / 10 + snapshotValue;
                     break;
                 case PersLong lvalue:
-                    lvalue.value = (int)diagScreen.GetPressedMultiplier() + (long)snapshotValue;
+                    lvalue.value = (int)diagScreen.GetPressedMultiplier() + longSnapshotValue;
                     break;
                 case PersIntList ilvalue:
                     ilvalue.value[inheritFromIndex] = (int)diagScreen.GetPressedMultiplier() + (int)snapshotValue;
@@ -333,7 +335,7 @@ namespace DraneVio.SaveSystem
                     fvalue.value = (-(diagScreen.GetPressedMultiplier() / 10)) + snapshotValue;
                     break;
                 case PersLong lvalue:
-                    lvalue.value = -(int)diagScreen.GetPressedMultiplier() + (long)snapshotValue;
+                    lvalue.value = -(int)diagScreen.GetPressedMultiplier() + longSnapshotValue;
                     break;
                 case PersIntList ilvalue:
                     ilvalue.value[inheritFromIndex] = -(int)diagScreen.GetPressedMultiplier() + (int)snapshotValue;

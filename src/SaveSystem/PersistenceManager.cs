@@ -235,7 +235,10 @@ namespace DraneVio.SaveSystem
             var persIndex = saveSystemCore.currentSlot.customPersList.FindIndex(customPers => string.CompareOrdinal((pers as CustomPers).key, customPers.key) == 0);
             var customValueIndex = saveSystemCore.currentSlot.customPersList[persIndex].values.FindIndex(customValue => string.Equals(valueName, customValue.key));
             if (customValueIndex == -1)
+            {
                 Debug.Log("Something went wrong, most probably you need to define the type of the  custom pers file in SaveInitializeData");
+                return;
+            }
             saveSystemCore.currentSlot.customPersList[persIndex].values[customValueIndex].value = value;
             saveSystemCore.currentSlot.customPersList[persIndex].values[customValueIndex].type = value.GetType();
         }
@@ -251,7 +254,10 @@ namespace DraneVio.SaveSystem
             var persIndex = saveSystemCore.currentSlot.customPersList.FindIndex(customPers => string.CompareOrdinal(pers.key, customPers.key) == 0);
             var customValueIndex = saveSystemCore.currentSlot.customPersList[persIndex].values.FindIndex(customValue => string.Equals(valueName, customValue.key));
             if (customValueIndex == -1)
+            {
                 Debug.Log("Something went wrong, most probably you need to define the type of the custom pers file in SaveInitializeData");
+                return null;
+            }
             var typeOfDefaultValue = saveSystemCore.currentSlot.customPersList[persIndex].values[customValueIndex].type;
             if (typeOfDefaultValue == null)
                 return null;
@@ -427,7 +433,9 @@ namespace DraneVio.SaveSystem
                 pers = (T)sourcePers;
         }
 		/// <summary>
-		/// Passes every cached Pers through the core's replacement step, in cache order.
+		/// Passes every cached Pers through the core's replacement step, in cache order. The slot's
+		/// entry takes the cached one's place in the cache and in the fields of mono that hold it,
+		/// where the field's type takes it; a key missing from the slot keeps the cached one.
 		/// </summary>
 		public static void RegPers(MonoBehaviour mono)
 		{
@@ -437,6 +445,12 @@ namespace DraneVio.SaveSystem
 			{
 				Pers pers = PersistenceCache[i];
 				saveSystemCore.ReplaceWithSourcePersInDataContainer<Pers>(ref pers);
+				if (pers == null)
+					continue;
+				foreach (FieldInfo field in fields)
+					if (field.GetValue(mono) == PersistenceCache[i] && field.FieldType.IsInstanceOfType(pers))
+						field.SetValue(mono, pers);
+				PersistenceCache[i] = pers;
 			}
 		}
 	}

@@ -98,9 +98,7 @@ namespace DraneVio.SaveSystem
 				}
 			}
 			
-			// Indexing customPersList[0] throws when the copied slot has no custom entries, so at
-			// least one must exist before this runs.
-			var key = currentSlot.customPersList[0].key.ToString();
+			var key = currentSlot.customPersList.FirstOrDefault()?.key.ToString();
 
 			diagnosticsScreen.PopulateEntries(currentSlot.ReturnAllEntries());
 			diagnosticsScreen.PassPers(currentSlot.ReturnAllEntries());
@@ -161,21 +159,21 @@ namespace DraneVio.SaveSystem
 
 			string blergValue;
 			
-			var key = currentSlot.customPersList[0].key;
-			blergValue = key.ToString();
+			var key = currentSlot.customPersList.FirstOrDefault()?.key;
+			blergValue = key?.ToString();
 
 			// Wiping first clears values from an earlier session or load so they cannot survive
 			// into this one.
 			currentSlot.WipeSave();
-			key = currentSlot.customPersList[0].key;
-			blergValue = key.ToString();
+			key = currentSlot.customPersList.FirstOrDefault()?.key;
+			blergValue = key?.ToString();
 
 			currentSlot
 				.ResolveAll(initializeData
 					.dataContainer); // currently data container file is resolved right at the start
 
-			key = currentSlot.customPersList[0].key;
-			blergValue = key.ToString();
+			key = currentSlot.customPersList.FirstOrDefault()?.key;
+			blergValue = key?.ToString();
 
 			// A null result (no file, or one that could not be read) falls back to the defaults
 			// alone.
@@ -192,8 +190,8 @@ namespace DraneVio.SaveSystem
 						.dataContainer); // currently datacontainer file is resolved right at the start
 			}
 
-			key = currentSlot.customPersList[0].key;
-			blergValue = key.ToString();
+			key = currentSlot.customPersList.FirstOrDefault()?.key;
+			blergValue = key?.ToString();
 			
 			// Listeners run only after the slot holds its final values.
 			if (performAfterSlotLoad != null) performAfterSlotLoad.Invoke();
@@ -244,14 +242,15 @@ namespace DraneVio.SaveSystem
 		}
 
 		/// <summary>
-		/// InitializeSave replaces currentSlot with a new copy. Components linked earlier still
-		/// point at entries of the old slot until RegisterPersistence runs again.
+		/// InitializeSave replaces currentSlot with a new copy, so components are linked again to
+		/// its entries.
 		/// </summary>
 		public void InstantlyWipeSave()
 		{
 			currentSlot.WipeSave();
 			InitializeSave();
 			currentSlot.ResolveAll(initializeData.dataContainer);
+			RegisterPersistence();
 		}
 
 		public string GetLogPath()

@@ -20,11 +20,6 @@ namespace DraneVio.SaveSystem
 
         public static void SaveSlot<T>(string path, T currentSlot, bool encrypt)
         {
-            // Any existing file is deleted before serializing, so a failure in serialization or
-            // encryption leaves no save at this path.
-            if (File.Exists(path))
-            { File.Delete(path); }
-
             JsonSerializerSettings setts = new JsonSerializerSettings();
             setts.Formatting = Formatting.Indented;
             // Reference cycles are skipped instead of throwing, so a self-referencing object saves
@@ -37,13 +32,16 @@ namespace DraneVio.SaveSystem
                 var myRijndael = new Rijndael();
                 var encryptedText = myRijndael.Encrypt(jsonString, encryptedKey);
                 Debug.Log("Saving with encryption" + path);
-                File.WriteAllBytes(path, encryptedText);
+                File.WriteAllBytes(path + ".tmp", encryptedText);
             }
             else
             {
-                File.WriteAllText(path, jsonString);
+                File.WriteAllText(path + ".tmp", jsonString);
                 Debug.Log("Saved game state at " + path);
             }
+            // The new save is written beside the old one and then takes its place, so a failure in
+            // serialization, encryption or the write leaves the old save as it was.
+            File.Move(path + ".tmp", path, true);
         }
 
         public static T LoadSlot<T>(string path, bool encrypt)
@@ -101,10 +99,13 @@ namespace DraneVio.SaveSystem
 
         public static List<String> StringToStringList(String soup)
         {
-            // The trailing separator yields a final empty entry: "a|b|" splits to ["a","b",""].
-            String[] seperated = soup.Split('|');
+            // Every item ends in '|', so the empty piece after the last one is no item: "a|b|" gives
+            // ["a","b"] and "" gives an empty list.
+            List<String> seperated = soup.Split('|').ToList();
+            if (seperated[seperated.Count - 1] == "")
+                seperated.RemoveAt(seperated.Count - 1);
 
-            return seperated.ToList();
+            return seperated;
         }
 
     }
