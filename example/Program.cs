@@ -36,11 +36,7 @@ namespace DraneVio.Example
                 int.TryParse(words.Length == 3 ? words[2] : "", out int frames);
                 if (words[0] == "f12")
                 {
-                    EngineHost.PressKey(KeyCode.LeftShift);
-                    EngineHost.PressKey(KeyCode.F12);
-                    EngineHost.RunFrame();
-                    EngineHost.ReleaseKey(KeyCode.F12);
-                    EngineHost.ReleaseKey(KeyCode.LeftShift);
+                    Scene.ShiftF12();
                 }
                 else if (words[0] != "type" && words[0] != "press" && words[0] != "plus" && words[0] != "minus")
                 {

@@ -49,6 +49,16 @@ namespace DraneVio.Example
             return scene;
         }
 
+        /// <summary>Shift+F12 held for one frame, which opens or closes the panel.</summary>
+        public static void ShiftF12(KeyCode shift = KeyCode.LeftShift)
+        {
+            EngineHost.PressKey(shift);
+            EngineHost.PressKey(KeyCode.F12);
+            EngineHost.RunFrame();
+            EngineHost.ReleaseKey(KeyCode.F12);
+            EngineHost.ReleaseKey(shift);
+        }
+
         /// <summary>The panel's visible rows, in panel order.</summary>
         public List<DiagnosticsEntry> Rows()
         {

@@ -7,15 +7,6 @@ namespace DraneVio.Tests
 {
     public class PanelTests : EngineTest
     {
-        private static void ShiftF12(KeyCode shift = KeyCode.LeftShift)
-        {
-            EngineHost.PressKey(shift);
-            EngineHost.PressKey(KeyCode.F12);
-            EngineHost.RunFrame();
-            EngineHost.ReleaseKey(KeyCode.F12);
-            EngineHost.ReleaseKey(shift);
-        }
-
         private static string Label(DiagnosticsEntry row) => Scene.Label(row).text;
 
         private static DiagnosticsEntry Row(Scene scene, string label) => scene.Rows().Find(r => Label(r) == label);
@@ -30,7 +21,7 @@ namespace DraneVio.Tests
             EngineHost.RunFrame();
             EngineHost.ReleaseKey(KeyCode.F12);
             Assert.False(scene.canvas.activeSelf);
-            ShiftF12(KeyCode.RightShift);
+            Scene.ShiftF12(KeyCode.RightShift);
             Assert.True(scene.canvas.activeSelf);
 
             var labels = scene.Rows().ConvertAll(Label);
@@ -51,7 +42,7 @@ namespace DraneVio.Tests
             Assert.False(scene.core.GetBool("Music"));
             Assert.Equal("False", Scene.Field(Row(scene, "Music")).text);
 
-            ShiftF12();
+            Scene.ShiftF12();
             Assert.False(scene.canvas.activeSelf);
         }
 
@@ -59,7 +50,7 @@ namespace DraneVio.Tests
         public void PlusAndMinus_NudgeByTheCurve_OnElementRowsToo_AndUnpressRestartsIt()
         {
             var scene = Start();
-            ShiftF12();
+            Scene.ShiftF12();
             var coins = Row(scene, "Coins");
             var labels = scene.Rows().ConvertAll(Label);
             var speed = scene.Rows()[labels.IndexOf("Speeds") + 1];

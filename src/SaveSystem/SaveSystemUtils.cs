@@ -26,22 +26,23 @@ namespace DraneVio.SaveSystem
             // with that link dropped.
             setts.ReferenceLoopHandling = ReferenceLoopHandling.Ignore;
             var jsonString = JsonConvert.SerializeObject(currentSlot, setts);
+            var temporaryPath = path + ".tmp";
 
             if (encrypt)
             {
                 var myRijndael = new Rijndael();
                 var encryptedText = myRijndael.Encrypt(jsonString, encryptedKey);
                 Debug.Log("Saving with encryption" + path);
-                File.WriteAllBytes(path + ".tmp", encryptedText);
+                File.WriteAllBytes(temporaryPath, encryptedText);
             }
             else
             {
-                File.WriteAllText(path + ".tmp", jsonString);
+                File.WriteAllText(temporaryPath, jsonString);
                 Debug.Log("Saved game state at " + path);
             }
             // The new save is written beside the old one and then takes its place, so a failure in
             // serialization, encryption or the write leaves the old save as it was.
-            File.Move(path + ".tmp", path, true);
+            File.Move(temporaryPath, path, true);
         }
 
         public static T LoadSlot<T>(string path, bool encrypt)
