@@ -21,9 +21,7 @@ namespace DraneVio.SaveSystem
 
 
             // val is already clamped by the conversion; this second clamp has no effect.
-            var ret = renderTextureSize[Mathf.Clamp(val, 0, renderTextureSize.Length - 1)];
-
-            return ret;
+            return renderTextureSize[Mathf.Clamp(val, 0, renderTextureSize.Length - 1)];
         }
     }
 }

@@ -277,7 +277,6 @@ namespace DraneVio.SaveSystem
                 // The caller then gets an empty list that carries only Name and Parent.
                 if (string.IsNullOrEmpty(entity) || entity == "null")
                 {
-                    entity = "";
                     (generic as PersList<T>).Name = JsonConvert.SerializeObject(saveSystemCore.currentSlot.customPersList[persIndex].values[customValueIndex].key).Trim('"');
                     (generic as PersList<T>).Parent = JsonConvert.SerializeObject(saveSystemCore.currentSlot.customPersList[persIndex].key).Trim('"');
                     return generic;
@@ -427,7 +426,7 @@ namespace DraneVio.SaveSystem
         public static void RegisterPers<T>(ref T pers) where T : Pers
         {
             Debug.Log("registering " + pers.key + " " + pers.GetType().ToString());
-            var sourcePers = pers as Pers;
+            Pers sourcePers = pers;
             saveSystemCore.ReplaceWithSourcePersInDataContainer<Pers>(ref sourcePers);
             if (sourcePers != null)
                 pers = (T)sourcePers;

@@ -97,8 +97,6 @@ namespace DraneVio.SaveSystem
 						.InitializeExternal(currentSlot); //it does nothing for now, but it could initialize some stuff
 				}
 			}
-			
-			var key = currentSlot.customPersList.FirstOrDefault()?.key.ToString();
 
 			diagnosticsScreen.PopulateEntries(currentSlot.ReturnAllEntries());
 			diagnosticsScreen.PassPers(currentSlot.ReturnAllEntries());
@@ -157,23 +155,13 @@ namespace DraneVio.SaveSystem
 			Debug.Log("loading save file");
 			DataContainerGameplay loadedslot = SaveSystemUtils.LoadSlot<DataContainerGameplay>(GetPath(), rijndaelEnabled);
 
-			string blergValue;
-			
-			var key = currentSlot.customPersList.FirstOrDefault()?.key;
-			blergValue = key?.ToString();
-
 			// Wiping first clears values from an earlier session or load so they cannot survive
 			// into this one.
 			currentSlot.WipeSave();
-			key = currentSlot.customPersList.FirstOrDefault()?.key;
-			blergValue = key?.ToString();
 
 			currentSlot
 				.ResolveAll(initializeData
 					.dataContainer); // currently data container file is resolved right at the start
-
-			key = currentSlot.customPersList.FirstOrDefault()?.key;
-			blergValue = key?.ToString();
 
 			// A null result (no file, or one that could not be read) falls back to the defaults
 			// alone.
@@ -190,9 +178,6 @@ namespace DraneVio.SaveSystem
 						.dataContainer); // currently datacontainer file is resolved right at the start
 			}
 
-			key = currentSlot.customPersList.FirstOrDefault()?.key;
-			blergValue = key?.ToString();
-			
 			// Listeners run only after the slot holds its final values.
 			if (performAfterSlotLoad != null) performAfterSlotLoad.Invoke();
 		}
@@ -820,7 +805,7 @@ namespace DraneVio.SaveSystem
 		{
 			string persname = pers.key;
 
-			Pers op = (Pers) pers;
+			Pers op = pers;
 
 			PersInt i = op as PersInt;
 			if (i != null)
@@ -1025,8 +1010,7 @@ namespace DraneVio.SaveSystem
 		public void RegisterPers<T>(ref T pers) where T : Pers
 		{
 			Debug.Log("registering " + pers.key + " " + pers.GetType());
-			string thesearch = pers.key;
-			Pers oppers = (Pers) pers;
+			Pers oppers = pers;
 
 			ReplaceWithSourcePersInDataContainer(ref oppers);
 
