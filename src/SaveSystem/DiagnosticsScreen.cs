@@ -219,12 +219,12 @@ namespace DraneVio.SaveSystem
                             }
                             break;
                         }
-                    case PersIntFloatList pSFList:
+                    case PersIntFloatList pIFList:
                         {
                             entry = Instantiate(entryPrefabLabel, contentPanel.transform);
                             entry.GetComponent<DiagnosticsEntry>().SetIndentation(false);
                             int subindex = 0;
-                            foreach (var item in pSFList.value)
+                            foreach (var item in pIFList.value)
                             {
                                 var go = Instantiate(entryPrefabNumber, contentPanel.transform);
                                 go.GetComponent<DiagnosticsEntry>().SetIndentation(true);

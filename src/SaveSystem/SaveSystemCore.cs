@@ -240,12 +240,12 @@ namespace DraneVio.SaveSystem
 
 		public string GetLogPath()
 		{
-			return ReturnTheSameFileButWithUnderscore(Application.persistentDataPath + "/Player.log");
+			return ReturnTheSameFileButWithTxtExtension(Application.persistentDataPath + "/Player.log");
 		}
 
 		public string GetPreviousLogPath()
 		{
-			return ReturnTheSameFileButWithUnderscore(Application.persistentDataPath + "/Player-prev.log");
+			return ReturnTheSameFileButWithTxtExtension(Application.persistentDataPath + "/Player-prev.log");
 		}
 
 		/// <summary>
@@ -253,7 +253,7 @@ namespace DraneVio.SaveSystem
 		/// "Player.log" becomes "Player.log.txt". It returns an empty string when the source log
 		/// does not exist.
 		/// </summary>
-		static string ReturnTheSameFileButWithUnderscore(string name)
+		static string ReturnTheSameFileButWithTxtExtension(string name)
 		{
 			if (File.Exists(name))
 			{
@@ -1153,9 +1153,9 @@ namespace DraneVio.SaveSystem
 				if (PersistenceManager.PersistenceCache[i] is CustomPers)
 				{
 					Debug.Log((PersistenceManager.PersistenceCache[i] as CustomPers).values.Count);
-					foreach (var recipe in (PersistenceManager.PersistenceCache[i] as CustomPers).values)
+					foreach (var customValue in (PersistenceManager.PersistenceCache[i] as CustomPers).values)
 					{
-						Debug.Log(JsonConvert.SerializeObject(recipe.value));
+						Debug.Log(JsonConvert.SerializeObject(customValue.value));
 					}
 				}
 			}

@@ -16,7 +16,7 @@ namespace DraneVio.SaveSystem
     public class SaveSystemUtils
     {
         // encrption key for rijndael algo
-        private static readonly string encryptedKey = "ENCRYPTION_KEY_PLACEHOLDER_32CH_";
+        private static readonly string encryptionKey = "ENCRYPTION_KEY_PLACEHOLDER_32CH_";
 
         public static void SaveSlot<T>(string path, T currentSlot, bool encrypt)
         {
@@ -31,7 +31,7 @@ namespace DraneVio.SaveSystem
             if (encrypt)
             {
                 var myRijndael = new Rijndael();
-                var encryptedText = myRijndael.Encrypt(jsonString, encryptedKey);
+                var encryptedText = myRijndael.Encrypt(jsonString, encryptionKey);
                 Debug.Log("Saving with encryption" + path);
                 File.WriteAllBytes(temporaryPath, encryptedText);
             }
@@ -54,9 +54,9 @@ namespace DraneVio.SaveSystem
                 setts.ReferenceLoopHandling = ReferenceLoopHandling.Ignore;
                 if (encrypt)
                 {
-                    var decryptedText = File.ReadAllBytes(path);
+                    var encryptedText = File.ReadAllBytes(path);
                     var myRijndael = new Rijndael();
-                    var text = myRijndael.Decrypt(decryptedText, encryptedKey);
+                    var text = myRijndael.Decrypt(encryptedText, encryptionKey);
                     T loadedObject = JsonConvert.DeserializeObject<T>(text);
 
                     // Only the encrypted path treats a null result as corrupt; the plain path
