@@ -14,12 +14,12 @@ namespace DraneVio.Tests
 
     public class CustomRecordTests : EngineTest
     {
-        private SaveSystemCore SaveAndReload(SaveSystemCore core)
+        private void SaveAndReload(SaveSystemCore core)
         {
             SaveSystemCore.SaveAllowed = true;
             core.SaveSlot();
             EngineHost.Quit();
-            return Start().core;
+            Start();
         }
 
         [Fact]
